@@ -195,10 +195,10 @@ namespace MaWorld_csver
             data[INITIAL_POS_CHARACTER_OFFSET] = (byte)player;
             data[INITIAL_VECTOR_CHARACTER_OFFSET] = (byte)((int)player.DirectionCurrent);
 
-            // At most 6 characters of MapName are stored, and each char keeps only its low byte.
-            for (int i = 0; i < Math.Min(STAGE_NAME_LENGTH, map.MapName.Length); i++)
+            // At most 6 characters of stageName are stored, and each char keeps only its low byte.
+            for (int i = 0; i < Math.Min(STAGE_NAME_LENGTH, stageName.Length); i++)
             {
-                data[STAGE_NAME_OFFSET + i] = (byte)map.MapName[i];
+                data[STAGE_NAME_OFFSET + i] = (byte)stageName[i];
             }
             // The zero padding starts at stageName's length. StageName stops reading at the first
             // zero byte.
