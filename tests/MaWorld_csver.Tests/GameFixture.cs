@@ -8,6 +8,8 @@ using Microsoft.Xna.Framework;
 using MaWorld_csver;
 using Xunit;
 
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 /// <summary>
 /// One Game1, run as Program runs it, on a thread of its own for all the tests of the collection.
 /// Work that touches the game runs on that thread, between two frames.
@@ -32,6 +34,7 @@ public class GameFixture : IDisposable
         thread.Start();
         Assert.True(started.Wait(TimeSpan.FromSeconds(60)), "the game did not start");
         Input("mousemove", "1", "1");
+        Input("click", "5");
     }
 
     public T OnGame<T>(Func<T> f)
