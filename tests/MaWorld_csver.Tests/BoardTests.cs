@@ -80,6 +80,17 @@ public class BoardTests
         return manager.state;
     }
 
+    /// <summary>
+    /// The user turn's undo, as on the update where C went down.
+    /// </summary>
+    void Undo()
+    {
+        FieldInfo undoKey = typeof(CKeyState).GetField("c", BindingFlags.NonPublic | BindingFlags.Static);
+        undoKey.SetValue(null, 1);
+        typeof(CGameManager).GetMethod("UserUndo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+        undoKey.SetValue(null, 0);
+    }
+
     void AssertAt(CCharacter c, int x, int y, Direction facing)
     {
         Assert.Equal((x, y, facing), (c.x, c.y, c.DirectionCurrent));
@@ -212,17 +223,17 @@ public class BoardTests
         {
             Load(m => { m[2, 1] = Breakable; m[4, 4] = 117; }, 1, 1, Direction.Right, 6, 6, (int)Direction.Down);
             Turn();
+            // Undone, the floor stepped on in that turn is forgotten.
+            Undo();
+            AssertAt(player, 1, 1, Direction.Right);
+            Assert.Equal(GameMode.UserTurn, Turn());
             Assert.Equal(Breakable, Map[2, 1]);
             Turn(4, 4);
             AssertAt(player, 3, 1, Direction.Right);
             Assert.Equal(0, Map[2, 1]);
             Assert.Equal(118, Map[5, 4]);
 
-            FieldInfo undoKey = typeof(CKeyState).GetField("c", BindingFlags.NonPublic | BindingFlags.Static);
-            undoKey.SetValue(null, 1);
-            typeof(CGameManager).GetMethod("UserUndo", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
-            undoKey.SetValue(null, 0);
-
+            Undo();
             AssertAt(player, 2, 1, Direction.Right);
             AssertAt(enemies[0], 6, 7, Direction.Down);
             Assert.Equal(Breakable, Map[2, 1]);

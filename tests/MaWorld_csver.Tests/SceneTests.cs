@@ -28,8 +28,10 @@ public class SceneTests
     void StartOnTitle()
     {
         game.OnGame(() => game.Scenes.CurrentState = "Title");
-        Point(1, 1);
         Reach("Title");
+        // Hovering selects Start; the pointer then leaves the buttons.
+        Point(400, 395);
+        Point(1, 1);
     }
 
     /// <summary>
@@ -67,9 +69,6 @@ public class SceneTests
     public void TitleKeysReachEachSceneAndTheyComeBack()
     {
         StartOnTitle();
-        Point(400, 395);
-        Point(1, 1);
-
         GameFixture.Key("Down");
         GameFixture.Key("Return");
         Reach("Tutorial");
