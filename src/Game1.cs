@@ -21,8 +21,6 @@ namespace MaWorld_csver
             graphics.PreferredBackBufferWidth = 800;
             graphics.PreferredBackBufferHeight = 600;
             Content.RootDirectory = "Content";
-
-            this.Window.Title = "MaWorld";
         }
 
         /// <summary>
@@ -37,6 +35,7 @@ namespace MaWorld_csver
             // registers the scenes.
             sceneManager = new SceneManager();
             IsMouseVisible = true;
+            this.Window.Title = "MaWorld";
 
             base.Initialize();
         }

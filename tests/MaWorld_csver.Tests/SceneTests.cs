@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using System.Threading;
 using MaWorld_csver;
 using Microsoft.Xna.Framework.Media;
@@ -58,7 +59,8 @@ public class SceneTests
     [Fact]
     public void StartOpensTheTitleWindowWithMusic()
     {
-        Assert.Equal("MaWorld", game.OnGame(() => game.Game.Window.Title));
+        var search = Process.Start(new ProcessStartInfo("xdotool", "search --name ^MaWorld$") { RedirectStandardOutput = true });
+        Assert.NotEqual("", search.StandardOutput.ReadToEnd().Trim());
         Assert.Equal(800, game.OnGame(() => game.Game.GraphicsDevice.Viewport.Width));
         Assert.Equal(600, game.OnGame(() => game.Game.GraphicsDevice.Viewport.Height));
         StartOnTitle();
