@@ -1,4 +1,3 @@
-using System.Diagnostics;
 using System.Threading;
 using MaWorld_csver;
 using Microsoft.Xna.Framework.Media;
@@ -59,8 +58,7 @@ public class SceneTests
     [Fact]
     public void StartOpensTheTitleWindowWithMusic()
     {
-        var search = Process.Start(new ProcessStartInfo("xdotool", "search --name ^MaWorld$") { RedirectStandardOutput = true });
-        Assert.NotEqual("", search.StandardOutput.ReadToEnd().Trim());
+        Assert.NotEqual("", GameFixture.Output("search", "--name", "^MaWorld$"));
         Assert.Equal(800, game.OnGame(() => game.Game.GraphicsDevice.Viewport.Width));
         Assert.Equal(600, game.OnGame(() => game.Game.GraphicsDevice.Viewport.Height));
         StartOnTitle();
@@ -135,6 +133,8 @@ public class SceneTests
         Point(338, 190);
         GameFixture.Key("x");
         game.WaitFor(() => Manager.state == GameMode.UserTurn, "the first turn");
+        // A user turn's first frame compares the keys with those held before the turn.
+        Thread.Sleep(200);
         GameFixture.Key("x");
         game.WaitFor(() => Manager.state == GameMode.Goal, "the goal");
         Point(1, 1);
