@@ -81,6 +81,12 @@ public class GameFixture : IDisposable
         Process.Start("xdotool", args).WaitForExit();
     }
 
+    public static string Output(params string[] args)
+    {
+        Process p = Process.Start(new ProcessStartInfo("xdotool", args) { RedirectStandardOutput = true });
+        return p.StandardOutput.ReadToEnd().Trim();
+    }
+
     /// <summary>
     /// A key held long enough for a frame to see it down.
     /// </summary>

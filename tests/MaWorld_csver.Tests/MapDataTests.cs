@@ -1,6 +1,7 @@
 using System;
+using System.Diagnostics;
 using System.IO;
-using System.Reflection;
+using System.Threading;
 using MaWorld_csver;
 using Xunit;
 
@@ -73,32 +74,41 @@ public class MapDataTests
     }
 
     [Fact]
-    public void EncodedMapLoadsBackEqual()
+    public void ExampleSavesThroughTheDialogAndTheMapLoadsBack()
     {
-        int[,] chips = new int[10, 10];
-        for (int i = 0; i < 100; i++)
+        string root = AppContext.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(root, "examples")))
         {
-            chips[i % 10, i / 10] = i + 17;
+            root = Path.GetDirectoryName(Path.TrimEndingDirectorySeparator(root));
         }
-        CCharacter player = new CCharacter(new CPosition(3, 5), new CDirection(Direction.Right), null);
-        CEnemy[] enemies = { new CEnemy(new CPosition(9, 0), new CDirection(Direction.Down), null, 2), null };
-        MethodInfo encode = typeof(CMWMData).GetMethod("Encode", BindingFlags.NonPublic | BindingFlags.Static, null,
-            new[] { typeof(CMap), typeof(CCharacter), typeof(CEnemy[]), typeof(string) }, null);
-        byte[] file = (byte[])encode.Invoke(null, new object[] { new CMap(null, chips, "mapname"), player, enemies, "Ruins" });
+        Process example = Process.Start("dotnet", new[] { "run", "--no-build", "--project", Path.Combine(root, "examples", "SaveMap") });
+        var clock = Stopwatch.StartNew();
+        while (GameFixture.Output("search", "--name", "^Save As$") == "")
+        {
+            Assert.False(example.HasExited, "the example ended without a dialog");
+            Assert.True(clock.Elapsed < TimeSpan.FromSeconds(60), "the dialog did not open");
+            Thread.Sleep(200);
+        }
+        Thread.Sleep(500);
+        string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        GameFixture.Input("search", "--name", "^Save As$", "windowfocus", "--sync");
+        GameFixture.Input("type", "--delay", "20", path);
+        GameFixture.Input("key", "Return");
+        Assert.True(example.WaitForExit(30000), "the dialog did not close");
 
-        string path = Path.GetTempFileName();
-        File.WriteAllBytes(path, file);
         CMWMData data = new CMWMData();
-        data.LoadData(path, true);
+        data.LoadData(path + ".mwm", true);
 
-        Assert.Equal("Ruins", data.StageName);
+        Assert.Equal("Forest", data.StageName);
         for (int i = 0; i < 100; i++)
         {
-            Assert.Equal(i + 17, data.GetMapData(new CPosition(i % 10, i / 10)));
+            int x = i % 10, y = i / 10;
+            int chip = x == 6 && y == 2 ? 2 : x == 0 || y == 0 || x == 9 || y == 9 ? 3 : 1;
+            Assert.Equal(chip, data.GetMapData(new CPosition(x, y)));
         }
-        Assert.Equal(0x35, (int)data.InitialCharacterPosition);
+        Assert.Equal(0x22, (int)data.InitialCharacterPosition);
         Assert.Equal(Direction.Right, (Direction)data.InitialCharacterDirection);
-        Assert.Equal(new EnemyData(0x90, Direction.Down, 2), data.Enemy(0));
+        Assert.Equal(new EnemyData(0x75, Direction.Down, 0), data.Enemy(0));
         Assert.Null(data.Enemy(1));
     }
 
