@@ -38,11 +38,6 @@ namespace MaWorld_csver
             animBase = content.Load<Texture2D>("IMAGE\\anim_base");
         }
 
-        public override void unLoadContent()
-        {
-            base.unLoadContent();
-        }
-
         public override void Update(GameTime gametime)
         {
             // StageSelect hands "stage" on arrival.

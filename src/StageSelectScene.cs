@@ -64,11 +64,6 @@ namespace MaWorld_csver
             Stages[selected].Select();
         }
 
-        public override void unLoadContent()
-        {
-            base.unLoadContent();
-        }
-
         public override void Update(GameTime gametime)
         {
             // Title and Main hand "isSelect" on arrival, so the selection starts again at Forest.

@@ -53,11 +53,6 @@ namespace MaWorld_csver
             startCount = 0;
         }
 
-        public override void unLoadContent()
-        {
-            base.unLoadContent();
-        }
-
         public override void Update(GameTime gametime)
         {
             CKeyState.Update();
