@@ -112,10 +112,11 @@ namespace MaWorld_csver
         public void LoadMap(ContentManager Content, string mapName)
         {
             MediaPlayer.Stop();
+            // The song is reloaded only when the map differs from the one loaded before, so
+            // restarting the same map keeps the loaded BGM.
+            bool isNewMap = map == null || mapName != map.MapName;
             map = new CMap(Content, BaseDir, mapName);
-            // The song is reloaded only when the map name changes, so restarting the same map
-            // keeps the loaded BGM.
-            if (mapName != MapName)
+            if (isNewMap)
             {
                 MapName = mapName;
                 BGM = Content.Load<Song>("Stage\\" + map.StageName + "\\BGM");

@@ -83,6 +83,7 @@ namespace MaWorld_csver
 
             BinaryReader reader = new BinaryReader(File.OpenRead(fileName));
             reader.ReadBytes(MWM_DATA_SIZE).CopyTo(mwmData,0);
+            reader.Close();
 
             // The CRC is read little-endian before decryption because it is also the decryption
             // key. Bytes 78 56 34 12 give 0x12345678.
@@ -277,13 +278,16 @@ namespace MaWorld_csver
             {
                 int i;
                 char[] name = new char[STAGE_NAME_LENGTH];
-                // Reading stops at the first zero byte, so the result holds 0..6 characters.
+                // Reading stops at the first zero byte or invalid file or path character, so the
+                // result holds 0..6 characters.
                 for (i = 0; i < STAGE_NAME_LENGTH; i++)
                 {
+                    bool isInvalid = false;
                     foreach (char c in Path.GetInvalidFileNameChars())
                     {
                         if (mwmData[STAGE_NAME_OFFSET + i] == (byte)c)
                         {
+                            isInvalid = true;
                             break;
                         }
                     }
@@ -291,10 +295,11 @@ namespace MaWorld_csver
                     {
                         if (mwmData[STAGE_NAME_OFFSET + i] == (byte)c)
                         {
+                            isInvalid = true;
                             break;
                         }
                     }
-                    if (mwmData[STAGE_NAME_OFFSET + i] == 0)
+                    if (isInvalid || mwmData[STAGE_NAME_OFFSET + i] == 0)
                     {
                         break;
                     }

@@ -23,6 +23,7 @@ namespace MaWorld_csver
             BinaryReader reader = new BinaryReader(File.OpenRead(path));
 
             reader.ReadBytes(STAGE_DATA_SIZE).CopyTo(StageDataBuffer,0);
+            reader.Close();
         }
 
         /// <summary>

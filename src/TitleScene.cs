@@ -160,6 +160,7 @@ namespace MaWorld_csver
                     Start.Select();
                     Tutorial.UnSelect();
                     Staff.UnSelect();
+                    IsStartSelected = true;
                 }
 
                 if (Tutorial.IsOnMouse)
@@ -169,6 +170,7 @@ namespace MaWorld_csver
                     Start.UnSelect();
                     Tutorial.Select();
                     Staff.UnSelect();
+                    IsStartSelected = false;
                 }
 
                 if(Staff.IsOnMouse)

@@ -1,6 +1,7 @@
 using System;
 using System.Reflection;
 using MaWorld_csver;
+using Microsoft.Xna.Framework.Media;
 using Xunit;
 
 /// <summary>
@@ -241,6 +242,20 @@ public class BoardTests
             // The floor's count went back too, so it breaks again on the turn after.
             Turn();
             Assert.Equal(0, Map[2, 1]);
+            return 0;
+        });
+    }
+
+    [Fact]
+    public void MapNamedWhenTheManagerIsMadeLoadsWithItsStageSong()
+    {
+        game.OnGame(() =>
+        {
+            var content = game.Game.Content;
+            manager = new CGameManager(AppContext.BaseDirectory + "Content\\", "Forest.mwm", content);
+            manager.Update();
+            Assert.Equal("Forest", ((CMap)Get(manager, "map")).StageName);
+            Assert.Same(content.Load<Song>("Stage\\Forest\\BGM"), Get(manager, "BGM"));
             return 0;
         });
     }
