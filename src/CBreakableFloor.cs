@@ -35,7 +35,7 @@ namespace MaWorld_csver
         /// <summary>
         /// saveFloorDataの時点に戻す。その後に作られた床ならtrue
         /// </summary>
-        public bool Mement()
+        public bool Undo()
         {
             if (!IsSaved)
             {

@@ -95,7 +95,7 @@ namespace MaWorld_csver
         /// <summary>
         /// SaveUserTurnDataの時点に戻す。まだ保存していなければ何もしない
         /// </summary>
-        public void CBack()
+        public void Undo()
         {
             if (savedDirection == null)
             {

@@ -45,7 +45,7 @@ namespace MaWorld_csver
         /// Set after one undo and cleared at the end of each character turn, so only one undo is
         /// allowed per user turn.
         /// </summary>
-        private bool IsMeented = false;
+        private bool IsUndone = false;
         private CButton restartButton;
         private CButton nextStageButton;
         private Texture2D gameClearGraphic;
@@ -279,7 +279,7 @@ namespace MaWorld_csver
                     FinishCharacterTurn();
                     // Clearing this every character-turn frame allows one new undo in the next
                     // user turn.
-                    IsMeented = false;
+                    IsUndone = false;
                     break;
                 case GameMode.Goal:
                     CKeyState.Update();
@@ -1090,19 +1090,19 @@ namespace MaWorld_csver
         private void UserUndo()
         {
             // Restores the player, enemies, map and floors by one step; floors that report true
-            // from Mement are dropped.
-            if (CKeyState.C && !IsMeented)
+            // from Undo are dropped.
+            if (CKeyState.C && !IsUndone)
             {
-                player.CBack();
+                player.Undo();
                 for (int i = 0; i < Enemys.Length; i++)
                 {
-                    Enemys[i].CBack();
+                    Enemys[i].Undo();
                 }
                 map.mapUndo();
                 List<IDelayedGimic> dead = new List<IDelayedGimic>();
                 foreach (IDelayedGimic gimic in DelayedGimic)
                 {
-                    if (gimic.Mement())
+                    if (gimic.Undo())
                     {
                         dead.Add(gimic);
                     }
@@ -1112,20 +1112,20 @@ namespace MaWorld_csver
                     this.DelayedGimic.Remove(d);
                 }
           
-                IsMeented = true;
+                IsUndone = true;
             }
-            if (CMouseState.MiddleButtonPressed && !IsMeented)
+            if (CMouseState.MiddleButtonPressed && !IsUndone)
             {
-                player.CBack();
+                player.Undo();
                 for (int i = 0; i < Enemys.Length; i++)
                 {
-                    Enemys[i].CBack();
+                    Enemys[i].Undo();
                 }
                 map.mapUndo();
                 List<IDelayedGimic> dead = new List<IDelayedGimic>();
                 foreach (IDelayedGimic gimic in DelayedGimic)
                 {
-                    if (gimic.Mement())
+                    if (gimic.Undo())
                     {
                         dead.Add(gimic);
                     }
@@ -1135,7 +1135,7 @@ namespace MaWorld_csver
                     this.DelayedGimic.Remove(d);
                 }
 
-                IsMeented = true;
+                IsUndone = true;
             }
         }
 

@@ -9,6 +9,6 @@ namespace MaWorld_csver
         /// <summary>
         /// gimicが変化してもtrue
         /// </summary>
-        bool Mement();
+        bool Undo();
     }
 }
