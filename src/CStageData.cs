@@ -10,7 +10,7 @@ namespace MaWorld_csver
         /// <param name="path">.atrファイルの場所</param>
         public CStageData(string path)
         {
-            CStgMap.LoadStageDate(path.Replace('\\', Path.DirectorySeparatorChar));
+            CStgMap.LoadStageData(path.Replace('\\', Path.DirectorySeparatorChar));
         }
 
         public byte GetMapAttribute(int index)

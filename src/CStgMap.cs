@@ -18,7 +18,7 @@ namespace MaWorld_csver
         /// ステージデータを読み込む
         /// </summary>
         /// <param name="path">ステージデータが置いてある場所</param>
-        public static void LoadStageDate(string path)
+        public static void LoadStageData(string path)
         {
             BinaryReader reader = new BinaryReader(File.OpenRead(path));
 
@@ -49,9 +49,9 @@ namespace MaWorld_csver
         /// マスの進退情報です
         /// </summary>
         /// <param name="index">地形情報を知りたいマスの場所</param>
-        /// <param name="p2">移動方向</param>
+        /// <param name="direction">移動方向</param>
         /// <returns>マスの進退情報</returns>
-        public static bool IsMapStandable(int index, Direction p2)
+        public static bool IsMapStandable(int index, Direction direction)
         {
             // 3 can never be entered. 112..115 can be entered only when moving right, down, left
             // or up respectively. Every other value can be entered.
@@ -60,19 +60,19 @@ namespace MaWorld_csver
                 case 3:
                     return false;
                 case 112:
-                    if (p2 != Direction.Right)
+                    if (direction != Direction.Right)
                         return false;
                     break;
                 case 113:
-                    if (p2 != Direction.Down)
+                    if (direction != Direction.Down)
                         return false;
                     break;
                 case 114:
-                    if (p2 != Direction.Left)
+                    if (direction != Direction.Left)
                         return false;
                     break;
                 case 115:
-                    if (p2 != Direction.Up)
+                    if (direction != Direction.Up)
                         return false;
                     break;
             }
@@ -110,17 +110,16 @@ namespace MaWorld_csver
         /// 回転した際のチップを返す
         /// </summary>
         /// <param name="MapChipID">マップ上のチップのID</param>
-        public static void RotateVectorObject(ref int MapChipID,int p2)
+        public static void RotateVectorObject(ref int MapChipID,int rotation)
         {
             // Only IDs 112 and above rotate. Each one cycles within its block of four.
             if(MapChipID<112)return;
 
-            int a = p2;
-            switch (a)
+            switch (rotation)
             {
                 case 0:
-                    // p2 0 steps forward and wraps, so 115 becomes 112. p2 1 steps back, so 112
-                    // becomes 115. Any other p2 leaves the ID unchanged.
+                    // rotation 0 steps forward and wraps, so 115 becomes 112. rotation 1 steps back, so
+                    // 112 becomes 115. Any other rotation leaves the ID unchanged.
                     MapChipID += 1;
                     if ((MapChipID & 0x03) == 0) MapChipID -= 4;
                     break;
