@@ -11,7 +11,7 @@ namespace MaWorld_csver
         private int savedPosition;
         private int savedCount;
 
-        public CBreakableFloor(CPosition pos) : base((int)pos)
+        public CBreakableFloor(CPosition pos) : base(pos)
         {
             Count = 1;
         }

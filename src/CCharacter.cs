@@ -45,7 +45,7 @@ namespace MaWorld_csver
         {
             get
             {
-                CPosition pos = new CPosition((int)this);
+                CPosition pos = new CPosition(this);
                 pos.x += STEP_X[(int)DirectionCurrent];
                 pos.y += STEP_Y[(int)DirectionCurrent];
                 return pos;

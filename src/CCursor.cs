@@ -9,7 +9,7 @@ namespace MaWorld_csver
     {
         private CCursorImage Image;
 
-        public CCursor(CPosition PosInitial, CCursorImage Image) : base((int)PosInitial)
+        public CCursor(CPosition PosInitial, CCursorImage Image) : base(PosInitial)
         {
             this.Image = Image;
         }

@@ -13,7 +13,7 @@ namespace MaWorld_csver
         /// <summary>
         /// The packed position value is copied, and the direction is wrapped in a new CDirection.
         /// </summary>
-        public CDirectionalPosition(CPosition PosInitial,Direction DireInitial):base((int)PosInitial)
+        public CDirectionalPosition(CPosition PosInitial,Direction DireInitial):base(PosInitial)
         {
             dire = new CDirection(DireInitial);
         }

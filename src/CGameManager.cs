@@ -168,7 +168,6 @@ namespace MaWorld_csver
             // testPlay, which stops InitStage from reloading the map from file.
             MapName = mapName;
             map = new CMap(Content, MapData, mapName);
-            MapName = mapName;
             BGM = Content.Load<Song>("Stage\\" + map.MapName + "\\BGM");
             SetStage(map.MapName);
             player = playerData;
@@ -383,10 +382,9 @@ namespace MaWorld_csver
                         bool EnemyAnime = false;
                         foreach (CCharacter c in Enemys)
                         {
-                            CEnemy e = (CEnemy)c;
                             // Enemy movement runs only when at least one enemy is alive; otherwise
                             // the turn ends after the player.
-                            EnemyAnime |= !e.IsDead;
+                            EnemyAnime |= !c.IsDead;
                         }
                         if (EnemyAnime)
                         {
@@ -639,22 +637,22 @@ namespace MaWorld_csver
                             break;
                         case 116:
                             SoundEffect["switch"].Resume();
-                            c.direction = ((CDirection)Direction.Left);
+                            c.direction = Direction.Left;
                             break;
                         //        Up
                         case 117:
                             SoundEffect["switch"].Resume();
-                            c.direction = ((CDirection)Direction.Up);
+                            c.direction = Direction.Up;
                             break;
                         //    Right
                         case 118:
                             SoundEffect["switch"].Resume();
-                            c.direction = ((CDirection)Direction.Right);
+                            c.direction = Direction.Right;
                             break;
                         //        Down
                         case 119:
                             SoundEffect["switch"].Resume();
-                            c.direction = ((CDirection)Direction.Down);
+                            c.direction = Direction.Down;
                             break;
                         // A breakable floor is tracked under the character and updated after each
                         // later move.
@@ -988,8 +986,7 @@ namespace MaWorld_csver
 
             foreach (var e in Enemys)
             {
-                CEnemy c = (CEnemy)e;
-                ShowCharacter(spriteBatch, c);
+                ShowCharacter(spriteBatch, e);
             }
 
 
@@ -1002,12 +999,10 @@ namespace MaWorld_csver
                 // cycle.
                 int frames = (FrameCount / 15) % 4;
                 SoundEffect["failed"].Play();
-                Command com;
                 // A frame where a rotation just happened draws no character for this call and
                 // clears the flag.
                 if (IsCharacterRotated)
                 {
-                    com = map.LastCommand;
                     IsCharacterRotated = false;
                 }
                 else

@@ -194,7 +194,7 @@ namespace MaWorld_csver
             }
 
             data[INITIAL_POS_CHARACTER_OFFSET] = (byte)player;
-            data[INITIAL_VECTOR_CHARACTER_OFFSET] = (byte)((int)player.DirectionCurrent);
+            data[INITIAL_VECTOR_CHARACTER_OFFSET] = (byte)player.DirectionCurrent;
 
             // At most 6 characters of stageName are stored, and each char keeps only its low byte.
             for (int i = 0; i < Math.Min(STAGE_NAME_LENGTH, stageName.Length); i++)
@@ -318,7 +318,7 @@ namespace MaWorld_csver
             {
                 // The byte is packed with x in the high nibble and y in the low nibble, as
                 // CPosition expects.
-                return new CPosition((int)mwmData[INITIAL_POS_CHARACTER_OFFSET]);
+                return new CPosition(mwmData[INITIAL_POS_CHARACTER_OFFSET]);
             }
         }
 
@@ -329,7 +329,7 @@ namespace MaWorld_csver
         {
             get
             {
-                return new CDirection((int)mwmData[INITIAL_VECTOR_CHARACTER_OFFSET]);
+                return new CDirection(mwmData[INITIAL_VECTOR_CHARACTER_OFFSET]);
             }
         }
 

@@ -28,7 +28,6 @@ namespace MaWorld_csver
         public int[,] MapCurrent { get; private set; }
         public string MapName { get; private set; }
         public string StageName { get; private set; }
-        public Command LastCommand { get; private set; }
 
         /// <summary>
         /// BaseDir + "MAP\" + mapName のmwmファイルから読み込む
@@ -137,7 +136,6 @@ namespace MaWorld_csver
                 CStgMap.RotateVectorObject(ref chip, right ? 0 : 1);
                 MapCurrent[cx[i], cy[i]] = chip;
             }
-            LastCommand = right ? Command.RotateRight : Command.RotateLeft;
             return true;
         }
 
