@@ -946,7 +946,7 @@ namespace MaWorld_csver
                 RotateMapRight();
             }
         }
-        public void Draw(SpriteBatch sprightBatch)
+        public void Draw(SpriteBatch spriteBatch)
         {
             // Sounds are asked for with Resume during Update and sounded here, once per draw.
             foreach (CSoundEffect se in SoundEffect.Values)
@@ -957,26 +957,26 @@ namespace MaWorld_csver
             switch (state)
             {
                 case GameMode.UserTurn:
-                    ShowMap(sprightBatch);
-                    ShowCharacter(sprightBatch);
-                    ShowCursor(sprightBatch);
-                    inputWordDraw(sprightBatch);
+                    ShowMap(spriteBatch);
+                    ShowCharacter(spriteBatch);
+                    ShowCursor(spriteBatch);
+                    inputWordDraw(spriteBatch);
                     break;
                 case GameMode.CharacterTurn:
-                    ShowMap(sprightBatch);
-                    ShowCharacter(sprightBatch);
-                    inputWordDraw(sprightBatch);
+                    ShowMap(spriteBatch);
+                    ShowCharacter(spriteBatch);
+                    inputWordDraw(spriteBatch);
                     break;
                 case GameMode.Goal:
-                    ShowMap(sprightBatch);
-                    ShowCharacter(sprightBatch);
-                    Goal(sprightBatch);
-                    inputWordDraw(sprightBatch);
+                    ShowMap(spriteBatch);
+                    ShowCharacter(spriteBatch);
+                    Goal(spriteBatch);
+                    inputWordDraw(spriteBatch);
                     break;
                 case GameMode.GameOver:
-                    ShowMap(sprightBatch);
-                    GameOver(sprightBatch);
-                    inputWordDraw(sprightBatch);
+                    ShowMap(spriteBatch);
+                    GameOver(spriteBatch);
+                    inputWordDraw(spriteBatch);
                     break;
             }
         }
