@@ -8,7 +8,7 @@ namespace MaWorld_csver
     public static class CMWCrypt
     {
         /// <summary>
-        /// The DLL path is resolved relative to the process working directory. Cdecl must match the
+        /// The DLL path is resolved relative to the program's folder. Cdecl must match the
         /// native export, or the stack is corrupted.
         /// </summary>
         [DllImport(@"DLL\mwcrypt.dll", CallingConvention = CallingConvention.Cdecl)]
